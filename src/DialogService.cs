@@ -49,7 +49,7 @@ namespace LiteRegion.WPF
             // Already cancelled: returns before any window or view model is resolved.
             if (cancellationToken.IsCancellationRequested)
             {
-                return new DialogResult(ButtonResult.Cancel, new DialogParameters());
+                return new DialogResult(ButtonResult.Cancelled, new DialogParameters());
             }
 
             // Window creation and ShowDialog must run on the UI thread. InvokeAsync of an async

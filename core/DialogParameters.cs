@@ -1,0 +1,6 @@
+namespace LiteRegion.Core
+{
+    public class DialogParameters : Dictionary<string, object?>, IDialogParameters
+    {
+    }
+}

@@ -46,9 +46,9 @@ namespace LiteRegion.Tests
         public void Configure_DefaultsTheKeyToTheViewName_AcceptsTheSamePairAndRejectsAnother()
         {
             Navigation.Configure<PageView, PageViewModel>();
-            Navigation.Configure<PageView, PageViewModel>(nameof(PageView));
 
             Assert.Throws<ArgumentException>(() => Navigation.Configure<OtherView, OtherViewModel>(nameof(PageView)));
+            Navigation.Configure<PageView, PageViewModel>(nameof(PageView));
         }
 
         [Fact]

@@ -209,9 +209,11 @@ namespace LiteRegion.WPF
                 view.Owner = Application.Current?.MainWindow;
                 view.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
-                // Cancelled during opening without an exception: the window is never shown.
+                // Cancelled during opening without an exception: the window is never shown, and
+                // the view model no longer holds it through its close-request handler.
                 if (cancellationToken.IsCancellationRequested)
                 {
+                    UnregisterRequestClose();
                     tcs.TrySetResult(new DialogResult(ButtonResult.Cancelled, new DialogParameters()));
                 }
                 else if (pendingCloseResult != null)

@@ -90,16 +90,32 @@ namespace LiteRegion.WPF
                 {
                     observable.PropertyChanged += OnRegionPropertyChanged;
                 }
+                // Unloading the control (its view navigated away or its window closed) detaches
+                // it from the long-lived region; loading it again attaches it again.
+                _control.Unloaded += OnControlUnloaded;
             }
 
             public void Detach()
             {
+                _control.Unloaded -= OnControlUnloaded;
+                _control.Loaded -= OnControlLoaded;
                 if (_region is INotifyPropertyChanged observable)
                 {
                     observable.PropertyChanged -= OnRegionPropertyChanged;
                 }
                 _region = null;
                 _control.Content = null;
+            }
+
+            private void OnControlUnloaded(object sender, RoutedEventArgs e)
+            {
+                Detach();
+                _control.Loaded += OnControlLoaded;
+            }
+
+            private void OnControlLoaded(object sender, RoutedEventArgs e)
+            {
+                Attach();
             }
 
             private void OnRegionPropertyChanged(object? sender, PropertyChangedEventArgs e)

@@ -25,14 +25,14 @@ namespace LiteRegion.WPF
         /// </summary>
         public void RegisterDialog<TView, TViewModel>(string name)
         {
-            var key = (typeof(TView), typeof(TViewModel));
-            if (_dialogs.TryGetValue(name, out var existing) && (existing.ViewType != key.Item1 || existing.ViewModelType != key.Item2))
+            var entry = (typeof(TView), typeof(TViewModel));
+            if (_dialogs.TryGetValue(name, out var existing) && (existing.ViewType != entry.Item1 || existing.ViewModelType != entry.Item2))
             {
                 throw new ArgumentException(
                     $"Dialog '{name}' is already registered for {existing.ViewType.Name}/{existing.ViewModelType.Name}, " +
-                    $"cannot re-register for {key.Item1.Name}/{key.Item2.Name}.");
+                    $"cannot re-register for {entry.Item1.Name}/{entry.Item2.Name}.");
             }
-            _dialogs[name] = key;
+            _dialogs[name] = entry;
         }
 
         public async Task<IDialogResult> ShowDialogAsync(string name, IDialogParameters? parameters = null, CancellationToken cancellationToken = default)

@@ -74,7 +74,7 @@ namespace LiteRegion.WPF
 
             // 同一 ViewModel 实例重复导航且目标接受重复导航，则跳过
             if (ReferenceEquals(targetRegion.CurrentViewModel, newViewModel)
-                && newViewModel is INavigationAware { } sameAware
+                && newViewModel is INavigationAware sameAware
                 && SafeInvoke(() => sameAware.IsNavigationTarget(context), pageKey, nameof(INavigationAware.IsNavigationTarget)))
             {
                 // Same instance and IsNavigationTarget returned true: no notifications are sent
